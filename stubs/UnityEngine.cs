@@ -192,9 +192,12 @@ namespace UnityEngine
             Input.before = Input.held;
             Input.held = new HashSet<KeyCode>(keys);
             List<MonoBehaviour> scripts = SceneManager.objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
-            foreach (MonoBehaviour script in scripts.Where(s => started.Add(s)).ToList())
+            foreach (MonoBehaviour script in scripts)
             {
-                Call(script, "Start");
+                if (started.Add(script))
+                {
+                    Call(script, "Start");
+                }
             }
             foreach (MonoBehaviour script in scripts)
             {

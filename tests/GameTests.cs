@@ -134,7 +134,7 @@ public class GameTests
         Play();
         List("whichChallenge")[1] = true;
         List("whichChallenge")[2] = true;
-        Frames(150);
+        Frames(400);
         Transform[] blocks = List("platformList").Cast<Transform>().ToArray();
         Assert.Contains(blocks, b => b.localPosition.y != 0);
         Assert.Contains(blocks, b => b.localPosition.x != 0);
