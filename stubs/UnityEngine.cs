@@ -93,7 +93,7 @@ namespace UnityEngine
     {
         public Color backgroundColor;
 
-        public static Camera main => SceneManager.objects.Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null);
+        public static Camera main => SceneManager.Components<Camera>().FirstOrDefault();
     }
 
     public class Collider : Component
@@ -116,7 +116,7 @@ namespace UnityEngine
         {
             Vector3 from = transform.localPosition;
             Vector3 to = from + motion;
-            List<BoxCollider> boxes = SceneManager.objects.SelectMany(o => o.components).OfType<BoxCollider>().ToList();
+            List<BoxCollider> boxes = SceneManager.Components<BoxCollider>();
             isGrounded = false;
             foreach (BoxCollider box in boxes.Where(b => !b.isTrigger && Overlaps(b, to, float.MaxValue)))
             {
@@ -187,11 +187,12 @@ namespace UnityEngine
 
         public static void Frame(float deltaTime, params KeyCode[] keys)
         {
+            // A scene asked for before the first frame opens here.
             SceneManager.OpenLoaded();
             Time.deltaTime = deltaTime;
             Input.before = Input.held;
             Input.held = new HashSet<KeyCode>(keys);
-            List<MonoBehaviour> scripts = SceneManager.objects.SelectMany(o => o.components).OfType<MonoBehaviour>().ToList();
+            List<MonoBehaviour> scripts = SceneManager.Components<MonoBehaviour>();
             foreach (MonoBehaviour script in scripts)
             {
                 if (started.Add(script))
@@ -222,6 +223,8 @@ namespace UnityEngine.SceneManagement
         internal static List<GameObject> objects = new List<GameObject>();
         static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static string loading;
+
+        internal static List<T> Components<T>() => objects.SelectMany(o => o.components).OfType<T>().ToList();
 
         // Stands in for a scene file: build makes the scene's objects.
         public static void AddScene(string sceneName, Action build) => scenes[sceneName] = build;
