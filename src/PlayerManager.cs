@@ -126,6 +126,7 @@ public class PlayerManager : MonoBehaviour
             Vector3 pos = ((Transform)deathBallList[0]).transform.localPosition;
             if (pos.z < transform.localPosition.z - 5)
             {
+                Destroy(((Transform)deathBallList[0]).gameObject);
                 deathBallList.RemoveAt(0);
             }
         }
@@ -215,7 +216,8 @@ public class PlayerManager : MonoBehaviour
         Vector3 pos = ((Transform)platformList[0]).transform.localPosition;
         if (pos.z < transform.localPosition.z - 5)
         {
-            // Removal only drops the list reference, so its size tracks blocks near the player.
+            // The passed block leaves the scene as well as the list.
+            Destroy(((Transform)platformList[0]).gameObject);
             platformList.RemoveAt(0);
         }
     }
@@ -294,11 +296,10 @@ public class PlayerManager : MonoBehaviour
             velocity = velocity + new Vector3(-1 * LR_SENSITIVITY, 0, 0);
         }
         // go in reverse to move back player back to centre
-        else if (!(bool)delayChallenge[4])
+        else if (!Input.GetKey(KeyCode.D) && !(bool)delayChallenge[4])
         {
-            // Decays sideways speed by 0.4 per second when A is up; with both keys up this runs
-            // twice per frame.
-            velocity.x = velocity.x * Mathf.Pow(LR_FRICTION, Time.deltaTime);
+            // With both keys up this half and the one below decay sideways speed by 0.4 per second.
+            velocity.x = velocity.x * Mathf.Pow(LR_FRICTION, Time.deltaTime / 2);
         }
 
         if (Input.GetKey(KeyCode.D))
@@ -306,9 +307,9 @@ public class PlayerManager : MonoBehaviour
             velocity = velocity + new Vector3(LR_SENSITIVITY, 0, 0);
         }
         // go in reverse to move back player back to centre
-        else if (!(bool)delayChallenge[4])
+        else if (!Input.GetKey(KeyCode.A) && !(bool)delayChallenge[4])
         {
-            velocity.x = velocity.x * Mathf.Pow(LR_FRICTION, Time.deltaTime);
+            velocity.x = velocity.x * Mathf.Pow(LR_FRICTION, Time.deltaTime / 2);
         }
 
         // go downwards fast

@@ -43,6 +43,9 @@ namespace UnityEngine
             copy.components.ForEach(c => c.gameObject = copy);
             return original is GameObject ? copy as T : copy.components[source.components.IndexOf(original as Component)] as T;
         }
+
+        // Takes a game object out of its scene.
+        public static void Destroy(Object obj) => SceneManager.objects.Remove((GameObject)obj);
     }
 
     public class GameObject : Object

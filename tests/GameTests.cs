@@ -1,7 +1,9 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // The engine's state is static, so these run one after another in one class.
@@ -31,6 +33,7 @@ public class GameTests
     static object Get(string name) => Field(name).GetValue(Player);
     static ArrayList List(string name) => (ArrayList)Get(name);
     static Vector3 Velocity => (Vector3)Get("velocity");
+    static int InScene(string name) => ((List<GameObject>)typeof(SceneManager).GetField("objects", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Count(o => o.name == name);
 
     [Fact]
     public void ReleasingSpaceInTheMenuStartsTheGame()
@@ -55,6 +58,8 @@ public class GameTests
         Assert.Equal("SCORE: 55", Player.currentScore.text);
         Transform farthest = (Transform)List("platformList")[^1];
         Assert.True(farthest.localPosition.z > Position.z + 60);
+        // Passed blocks leave the scene too.
+        Assert.Equal(List("platformList").Count, InScene("GroundBlock(Clone)"));
     }
 
     [Fact]
@@ -84,7 +89,7 @@ public class GameTests
         float left = Velocity.x;
         Assert.True(left < -1);
         Frames(50);
-        Assert.InRange(Velocity.x, left * 0.17f, left * 0.15f);
+        Assert.InRange(Velocity.x, left * 0.41f, left * 0.39f);
         Assert.True(Position.x < 0);
         Frames(10, KeyCode.D);
         Assert.True(Velocity.x > 1);
@@ -125,7 +130,11 @@ public class GameTests
         {
             Assert.Equal("FlyingDeathCube(Clone)", cube.gameObject.name);
             Assert.True(cube.localPosition.z > Position.z + 60);
+            cube.localPosition = Position + new Vector3(100, 0, -10);
         }
+        // Passed cubes leave the scene as new ones are laid.
+        Frames(10);
+        Assert.Equal(List("deathBallList").Count, InScene("FlyingDeathCube(Clone)"));
     }
 
     [Fact]
