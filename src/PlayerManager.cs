@@ -16,7 +16,7 @@ public class PlayerManager : MonoBehaviour
     private float LR_SENSITIVITY = 0.3f;
     private float LR_FRICTION = 0.4f; // friction amnt if not moving already
     private float FOG_DENSITY = 0.03f;
-    private float FOG_ELACTICITY = 0.7f;
+    private float FOG_ELASTICITY = 0.7f;
     private float RENDER_TIME = 14;
 
     public Color fogColor;
@@ -134,13 +134,13 @@ public class PlayerManager : MonoBehaviour
         {
             // Eases fog toward triple density; the gap shrinks by a factor of 0.7 per second,
             // independent of frame rate.
-            RenderSettings.fogDensity = FOG_DENSITY * 3 + Mathf.Pow(FOG_ELACTICITY, Time.deltaTime) * (RenderSettings.fogDensity - FOG_DENSITY * 3);
+            RenderSettings.fogDensity = FOG_DENSITY * 3 + Mathf.Pow(FOG_ELASTICITY, Time.deltaTime) * (RenderSettings.fogDensity - FOG_DENSITY * 3);
         }
         else
         {
             // Eases fog back toward base density at the same rate once deep fog leaves the active
             // set.
-            RenderSettings.fogDensity = FOG_DENSITY + Mathf.Pow(FOG_ELACTICITY, Time.deltaTime) * (RenderSettings.fogDensity - FOG_DENSITY);
+            RenderSettings.fogDensity = FOG_DENSITY + Mathf.Pow(FOG_ELASTICITY, Time.deltaTime) * (RenderSettings.fogDensity - FOG_DENSITY);
         }
 
         if (challengeTime > RENDER_TIME)
