@@ -193,17 +193,17 @@ public class PlayerManager : MonoBehaviour
             float y = loadPos.y;
             float z = loadPos.z;
             // Gaps widen with speed: up to velocity.z extra units beyond the 5 unit base spacing.
-            loadPos = loadPos + new Vector3(0, 0, 5 + (0 + velocity.z) * (UnityEngine.Random.Range(0, 100) / 100.0f));
+            loadPos = loadPos + new Vector3(0, 0, 5 + velocity.z * (UnityEngine.Random.Range(0, 100) / 100.0f));
             if ((bool)whichChallenge[1])
             {
-                // Integer division by 20 gives steps of 0.05 from -5 up to 4.95.
-                float deltaY = Convert.ToSingle(UnityEngine.Random.Range(-100, 100) / 20.0f);
+                // Steps of 0.05 from -5 up to 4.95.
+                float deltaY = UnityEngine.Random.Range(-100, 100) / 20.0f;
                 y = y + deltaY;
                 loadPos = loadPos + new Vector3(0, deltaY, 0);
             }
             if ((bool)whichChallenge[2])
             {
-                float deltaX = Convert.ToSingle(UnityEngine.Random.Range(-100, 100) / 20.0f);
+                float deltaX = UnityEngine.Random.Range(-100, 100) / 20.0f;
                 x = x + deltaX;
                 loadPos = loadPos + new Vector3(deltaX, 0, 0);
             }
