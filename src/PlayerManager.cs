@@ -188,7 +188,7 @@ public class PlayerManager : MonoBehaviour
         {
             Transform t = Instantiate(groundBlock);
 
-            // ---------- posiitons ---------
+            // ---------- positions ---------
             float x = loadPos.x;
             float y = loadPos.y;
             float z = loadPos.z;
@@ -207,12 +207,12 @@ public class PlayerManager : MonoBehaviour
                 x = x + deltaX;
                 loadPos = loadPos + new Vector3(deltaX, 0, 0);
             }
-            // ----------- end of posiitons ------
+            // ----------- end of positions ------
             t.localPosition = new Vector3(x, y, z);
             platformList.Add(t);
         }
 
-        // --------- collection ducttiles no longer in random
+        // --------- collect tiles no longer in range
         Vector3 pos = ((Transform)platformList[0]).transform.localPosition;
         if (pos.z < transform.localPosition.z - 5)
         {
